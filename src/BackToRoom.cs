@@ -1,0 +1,70 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Firebase.Unity.Editor;
+using Firebase.Database;
+using Firebase;
+using UnityEngine.SceneManagement;
+
+public class BackToRoom : MonoBehaviour
+{
+    DatabaseReference reference;
+
+    void Awake()
+    {
+        FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://card-rooms.example/");
+        reference = FirebaseDatabase.DefaultInstance.RootReference;
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        ToRooom();
+    }
+
+    void ToRooom()
+    {
+        FirebaseDatabase.DefaultInstance.RootReference.GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                print("EROR");
+            }
+            else if (task.IsCompleted)
+            {
+                DataSnapshot snapshot = task.Result;
+
+                Dictionary<string, object> datas = snapshot.Value as Dictionary<string, object>;
+
+                foreach (KeyValuePair<string, object> pair in datas)
+                {
+                    IEnumerable<DataSnapshot> card = snapshot.Child(pair.Key).Children;
+                    foreach (DataSnapshot num in card)
+                    {
+                        IEnumerable<DataSnapshot> cek = snapshot.Child(pair.Key).Child(num.Key).Child("players").Children;
+                        foreach (DataSnapshot data in cek)
+                        {
+                            string userNamePlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("username").Value.ToString();
+                            string winPlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("win").Value.ToString();
+							string bermainnya = snapshot.Child(pair.Key).Child(num.Key).Child("statusbermain").Value.ToString();
+							if (userNamePlayers != null && winPlayers != null && bermainnya != null)
+                            {
+                                if (userNamePlayers == User.username && winPlayers == "null" && bermainnya == "true")
+                                {
+                                    //menerukan room yang sedang dimainkan 
+                                    Room.type = pair.Key;
+                                    Room.number = num.Key;
+                                    Room.player = data.Key;
+                                    Room.balik = true;
+
+                                    SceneManager.LoadScene("inroom");
+                                }
+                            }
+                        }
+                    }
+                }
+
+            }
+        });
+    }
+}

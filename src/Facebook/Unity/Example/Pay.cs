@@ -1,0 +1,29 @@
+namespace Facebook.Unity.Example
+{
+    using UnityEngine;
+
+    internal class Pay : MenuBase
+    {
+        private string payProduct = string.Empty;
+
+        protected override void GetGui()
+        {
+            this.LabelAndTextField("Product: ", ref this.payProduct);
+            if (this.Button("Call Pay"))
+            {
+                this.CallFBPay();
+            }
+
+			GUILayout.Space(10);
+        }
+
+        private void CallFBPay()
+        {
+            FB.Canvas.Pay(
+                this.payProduct,
+                "purchaseitem",
+                quantity: 1,
+                callback: this.HandleResult);
+        }
+    }
+}

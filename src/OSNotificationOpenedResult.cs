@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OSNotificationOpenedResult
+{
+   public OSNotificationAction action;
+   public OSNotification notification;
+}

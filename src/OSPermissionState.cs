@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OSPermissionState
+{
+   public bool hasPrompted;
+   public OSNotificationPermission status;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OSPermissionStateChanges
+{
+   public OSPermissionState to;
+   public OSPermissionState from;
+}

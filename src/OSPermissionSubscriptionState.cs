@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OSPermissionSubscriptionState {
+	public OSPermissionState permissionStatus;
+	public OSSubscriptionState subscriptionStatus;
+}

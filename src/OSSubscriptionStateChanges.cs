@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OSSubscriptionStateChanges
+{
+   public OSSubscriptionState to;
+   public OSSubscriptionState from;
+}
