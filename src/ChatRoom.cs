@@ -75,7 +75,7 @@ public class ChatRoom : MonoBehaviour
                             chatHistory[i].text.text = snapshot.Child(friendID).Child(i.ToString()).Child("message")
                                 .Value.ToString();
                             if (snapshot.Child(friendID).Child(i.ToString()).Child("from").Value.ToString() ==
-                                User.nickname)
+                                User.username)
                             {
                                 chatHistory[i].from = true;
                             }
