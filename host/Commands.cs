@@ -32,11 +32,11 @@ public static class Commands
                 break;
             case "key":
                 if (rest == "escape") Engine.Enqueue(() => Input.PressKey(KeyCode.Escape));
-                else Console.WriteLine("unknown key: " + rest);
+                else Engine.Output("unknown key: " + rest);
                 break;
             case "pause": Engine.Enqueue(() => Engine.Pause(true)); break;
             case "resume": Engine.Enqueue(() => Engine.Pause(false)); break;
-            default: Console.WriteLine("unknown command: " + verb); break;
+            default: Engine.Output("unknown command: " + verb); break;
         }
     }
 
@@ -49,7 +49,7 @@ public static class Commands
     static GameObject Find(string name, Func<GameObject, bool> fits = null)
     {
         GameObject found = Engine.AllActive().FirstOrDefault(go => go.name.Trim() == name && go.activeInHierarchy && (fits == null || fits(go)));
-        if (found == null) Console.WriteLine("no such object on screen: " + name);
+        if (found == null) Engine.Output("no such object on screen: " + name);
         return found;
     }
 
@@ -60,12 +60,12 @@ public static class Commands
         if (go != null && go.GetComponent<Button>() != null)
         {
             Button button = go.GetComponent<Button>();
-            if (!button.interactable) Console.WriteLine(name + " is not interactable");
+            if (!button.interactable) Engine.Output(name + " is not interactable");
             Engine.Enqueue(button.Click);
         }
         else if (go != null) Engine.Enqueue(() => Engine.MouseDown(go));
         else if (Engine.Gui.Any(g => g.kind == "button" && g.label == name)) Engine.ClickGui(name);
-        else Console.WriteLine("no such button on screen: " + name);
+        else Engine.Output("no such button on screen: " + name);
     }
 
     static void Type(string rest)
@@ -79,7 +79,7 @@ public static class Commands
         {
             var field = Engine.Gui.FirstOrDefault(g => g.kind == "field" && Plain(g.label) == Plain(name));
             if (field.label != null) Engine.TypeGui(field.label, text);
-            else Console.WriteLine("no such field on screen: " + name);
+            else Engine.Output("no such field on screen: " + name);
         }
     }
 
@@ -108,11 +108,11 @@ public static class Commands
     public static void Show()
     {
         Name();
-        Console.WriteLine("scene: " + Engine.ActiveScene);
+        Engine.Output("scene: " + Engine.ActiveScene);
         foreach (GameObject root in Engine.AllActive().Where(go => go.transform.parent == null).ToList()) Show(root, 1);
         foreach (var g in Engine.Gui)
         {
-            Console.WriteLine("  [gui " + g.kind + "] " + g.label + (g.value != null ? " \"" + g.value + "\"" : ""));
+            Engine.Output("  [gui " + g.kind + "] " + g.label + (g.value != null ? " \"" + g.value + "\"" : ""));
         }
     }
 
@@ -125,7 +125,7 @@ public static class Commands
         if (sync != null && sync.player && sync.syncPlayer != Room.player)
         {
             int cards = sync.card.Count(c => c != null && c.spriteRender.sprite != null);
-            Console.WriteLine(indent + name + " (" + sync.syncPlayer + "): " + cards + " cards face down");
+            Engine.Output(indent + name + " (" + sync.syncPlayer + "): " + cards + " cards face down");
             return;
         }
         var parts = new List<string>();
@@ -145,7 +145,7 @@ public static class Commands
             parts.Add("[card] " + sprite.sprite.name + (dimmed ? " (dimmed)" : ""));
         }
         if (go.name.StartsWith("panel", StringComparison.OrdinalIgnoreCase)) parts.Add("[panel]");
-        if (parts.Count > 0) Console.WriteLine(indent + name + ": " + string.Join(" ", parts));
+        if (parts.Count > 0) Engine.Output(indent + name + ": " + string.Join(" ", parts));
         for (int i = 0; i < go.transform.childCount; i++)
         {
             if (go.transform.GetChild(i).gameObject.activeSelf) Show(go.transform.GetChild(i).gameObject, depth + 1);

@@ -18,7 +18,7 @@ public static class Scenes
             case "lobby": Lobby(); break;
             case "inroom": InRoom(); break;
             case "pay": Obj("Pay").AddComponent(typeof(Pay)); break;
-            default: Console.WriteLine("no scene " + scene); break;
+            default: Engine.Output("no scene " + scene); break;
         }
     }
 
