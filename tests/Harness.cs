@@ -35,6 +35,12 @@ public sealed class Client : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_ID", null);
         File.Delete(prefs);
         Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
+        Restart(scene);
+    }
+
+    // Starts the client again, as a new process would: the statics as loaded, the prefs file kept.
+    public void Restart(string scene)
+    {
         Engine.Reset();
         FirebaseDatabase.Reset();
         Engine.Output = Log.Add;

@@ -39,3 +39,57 @@ public class LoginTests
         Assert.Equal("1000", User.duit);
     }
 }
+
+public class LoginMoreTests
+{
+    // Job 3: after a good login, starting again logs in by itself.
+    [Fact]
+    public void RememberedLoginLoadsLobby()
+    {
+        using var c = new Client();
+        c.LogIn("alice");
+        c.Restart("login");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        Assert.Equal("alice", User.username);
+    }
+
+    // Job 4: Facebook login as FB_USER_ID through LoginFB.php; without a user it says so.
+    [Fact]
+    public void FacebookLogin()
+    {
+        using var c = new Client();
+        c.Do("click FBlogin");
+        Assert.Equal("fb not login", Client.Find<UnityEngine.UI.Text>("text").text);
+        System.Environment.SetEnvironmentVariable("FB_USER_ID", "10001");
+        c.Do("click FBlogin");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        Assert.Equal("10001", User.username);
+        Assert.Equal("10001", User.nickname);
+        Assert.True(User.loginFB);
+        c.Frames(3);
+        Assert.True(Client.Shown("ButtonPanelChangeNickname"));
+    }
+
+    // Job 5: Escape opens the quit dialog, cancel closes it, quit ends the program.
+    [Fact]
+    public void QuitDialog()
+    {
+        using var c = new Client();
+        c.Do("key escape");
+        Assert.True(Client.Shown("panelQuit"));
+        c.Do("click ButtonCancelQUit");
+        Assert.False(Client.Shown("panelQuit"));
+        c.Do("key escape", "click ButtonQuit");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    // Job 6: push is set up when the login scene starts.
+    [Fact]
+    public void PushInit()
+    {
+        OneSignal.initialized = false;
+        using var c = new Client();
+        Assert.True(OneSignal.initialized);
+        Assert.Equal(OneSignal.OSInFocusDisplayOption.Notification, OneSignal.inFocusDisplayType);
+    }
+}

@@ -45,6 +45,7 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
+            userId = null;
             onInitComplete?.Invoke();
         }
 
