@@ -134,3 +134,165 @@ public class LobbyTests
         Assert.False(Client.Shown("panelWaiting"));
     }
 }
+
+public class LobbyPanelTests
+{
+    // Job 12: money for gems through BeliDuit.php; buy is disabled when gems are short.
+    [Fact]
+    public void MoneyForGems()
+    {
+        using var c = new Client();
+        c.LogIn("alice");
+        c.Do("click ButtonPanelBeliDuit", "click DuitPlus");
+        Assert.Equal("1000", Client.Find<Text>("duitText").text);
+        Assert.Equal("2", Client.Find<Text>("gemText").text);
+        c.Do("click DuitMin");
+        Assert.False(Client.Find<Button>("DuitMin").interactable);
+        c.Do("click DuitPlus", "click DuitPlus", "click DuitPlus", "click DuitPlus", "click DuitPlus");
+        Assert.False(GameObject.Find("Lobby").GetComponent<BeliDuit>().buttonBuy.interactable);
+        c.Do("click DuitMin", "click DuitMin", "click DuitMin", "click DuitMin", "click ConfirmPanel");
+        Assert.Equal("2?", Client.Find<Text>("confirmGem").text);
+        c.Do("click ButtonClosePanelBeliDuit");
+        Assert.True(Client.Shown("panelBeliDuit"));
+        c.Do("click ButtonBuy");
+        c.Until(() => User.duit == "2000");
+        Assert.Equal("3", User.gems);
+        c.Frames(2);
+        Assert.Contains("gems: \"3\"", c.Screen());
+        c.Do("click ButtonClosePanelBeliDuit");
+        Assert.False(Client.Shown("panelBeliDuit"));
+    }
+
+    // Job 13: shop and settings open and close, and neither opens over the other.
+    [Fact]
+    public void Panels()
+    {
+        using var c = new Client();
+        c.LogIn("alice");
+        c.Do("click OnClickShop", "click OnClickSetting");
+        Assert.True(Client.Shown("panelShop"));
+        Assert.False(Client.Shown("panelSetting"));
+        c.Do("click OnClickCloseShop", "click OnClickSetting", "click OnClickShop", "click ButtonPanelBeliDuit");
+        Assert.False(Client.Shown("panelShop"));
+        Assert.False(Client.Shown("panelBeliDuit"));
+        c.Do("click OnClickCloseSetting", "click OnClickSocial");
+        Assert.False(Client.Shown("panelSetting"));
+        Assert.True(Client.Shown("panelSocial"));
+    }
+
+    // Jobs 14 and 15: mute toggles the check mark and the sound; about opens the studio page.
+    [Fact]
+    public void MuteAndAbout()
+    {
+        using var c = new Client();
+        c.LogIn("alice");
+        c.Do("click OnClickSetting", "click Mute");
+        Assert.Equal(1, PlayerPrefs.GetInt("mute"));
+        Assert.True(Client.Shown("check"));
+        Assert.Equal(0, Sound.instance.click.volume);
+        c.Do("click Mute");
+        Assert.False(Client.Shown("check"));
+        Assert.Equal(1, Sound.instance.click.volume);
+        c.Do("click About");
+        Assert.Contains("open url: www.studio.example", c.Log);
+    }
+
+    // Job 16: a Facebook user changes the nickname; a taken or BOT one says so.
+    [Fact]
+    public void ChangeNickname()
+    {
+        using var c = new Client();
+        c.Form("Register.php", "usernamePost", "bob", "passwordPost", "pw");
+        System.Environment.SetEnvironmentVariable("FB_USER_ID", "10001");
+        c.Do("click FBlogin");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        c.Frames(3);
+        c.Do("click ButtonPanelChangeNickname", "type inputChangeNickname BOT1", "click ButtonNewNickname");
+        Assert.Equal("Username Already Taken", Client.Find<Text>("nicknameMessage").text);
+        c.Do("type inputChangeNickname bob", "click ButtonNewNickname");
+        c.Until(() => Client.Find<Text>("nicknameMessage").text == "Nickname already taken");
+        c.Do("click ButtonCloseNicknameTaken", "type inputChangeNickname Budi", "click ButtonNewNickname");
+        c.Until(() => User.nickname == "Budi");
+        c.Do("click ButtonCloseNicknameTaken");
+        Assert.False(Client.Shown("panelChangeNickname"));
+        Assert.False(Client.Shown("ButtonPanelChangeNickname"));
+    }
+
+    // Job 17: logout goes back to login with the remembered login off.
+    [Fact]
+    public void Logout()
+    {
+        using var c = new Client();
+        c.LogIn("alice");
+        c.Do("click ButtonPanelLogout", "click ButtonLogout");
+        c.Until(() => Engine.ActiveScene == "login");
+        Assert.Equal(0, PlayerPrefs.GetInt("login"));
+        c.Restart("login");
+        c.Frames(10);
+        Assert.Equal("login", Engine.ActiveScene);
+    }
+}
+
+public class SocialTests
+{
+    static void Friends(Client c)
+    {
+        c.Form("Register.php", "usernamePost", "bob", "passwordPost", "pw");
+        c.Form("Register.php", "usernamePost", "carol", "passwordPost", "pw");
+        c.LogIn("alice");
+        c.Form("AddFriend.php", "usernamePost", "alice", "usernameFriend", "bob");
+        c.Form("AddFriend.php", "usernamePost", "carol", "usernameFriend", "alice");
+    }
+
+    // Job 18: the friends come from FriendList.php, the first one selected.
+    [Fact]
+    public void FriendListShown()
+    {
+        using var c = new Client();
+        Friends(c);
+        c.Do("click OnClickSocial");
+        c.UntilShown("Friend carol");
+        Assert.Contains("Friend bob", c.Screen());
+        Assert.Equal("bob", Client.Find<Text>("chatRoomName").text);
+        c.Do("click ButtonCloseSocial");
+        Assert.False(Client.Shown("panelSocial"));
+    }
+
+    // Job 19: chat lines from the database, own on the right, a friend's new line live, empty sends nothing.
+    [Fact]
+    public void Chat()
+    {
+        using var c = new Client();
+        Friends(c);
+        c.Do("click OnClickSocial");
+        c.UntilShown("Friend carol");
+        c.Do("click Friend carol");
+        c.Do("click SendChat");
+        Assert.Null(c.Db("chat/2/0"));
+        c.Do("type sendChatText hello carol", "click SendChat");
+        c.UntilShown("\"hello carol\" [right]");
+        Assert.Equal("alice", c.Db("chat/2/0/from"));
+        c.Server.Set("chat/2/1/from", "carol");
+        c.Server.Set("chat/2/1/message", "hi alice");
+        c.UntilShown("\"hi alice\"");
+        Assert.DoesNotContain("\"hi alice\" [right]", c.Screen());
+    }
+
+    // Job 20: delete friend asks first, calls DeleteFriend.php and rebuilds the list.
+    [Fact]
+    public void DeleteFriend()
+    {
+        using var c = new Client();
+        Friends(c);
+        c.Do("click OnClickSocial");
+        c.UntilShown("Friend carol");
+        c.Do("click ButtonPanelDeleteFriend");
+        Assert.Equal("bob", Client.Find<Text>("deleteName").text);
+        c.Do("click ButtonCancelDeleteFriend");
+        Assert.False(Client.Shown("panelDeleteFriend"));
+        c.Do("click ButtonPanelDeleteFriend", "click ButtonDeleteFriend");
+        c.Until(() => !c.Screen().Contains("Friend bob"));
+        Assert.Contains("Friend carol", c.Screen());
+        Assert.Equal("false", c.Form("CheckFriend.php", "usernamePost", "alice", "usernameFriend", "bob"));
+    }
+}

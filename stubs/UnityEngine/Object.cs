@@ -168,6 +168,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
+            c.Deserialized();
             components.Add(c);
             if (wake && !Engine.building && activeInHierarchy) Engine.Wake(c);
             return c;
@@ -206,17 +207,34 @@ namespace UnityEngine
             return gameObject.tag == t;
         }
 
-        // Copies what Unity would serialize from the original: public and [SerializeField] fields of
-        // the scripts; the engine's own components override this.
-        internal virtual void CopyFrom(Component source, Func<object, object> map)
+        // As Unity's loading of a scene leaves them: serialized strings, lists and arrays are never null.
+        internal void Deserialized()
+        {
+            foreach (FieldInfo f in SerializedFields())
+            {
+                if (f.GetValue(this) != null) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(this, "");
+                else if (f.FieldType.IsArray) f.SetValue(this, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(this, Activator.CreateInstance(f.FieldType));
+            }
+        }
+
+        IEnumerable<FieldInfo> SerializedFields()
         {
             for (Type t = GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) f.SetValue(this, map(f.GetValue(source)));
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) yield return f;
                 }
             }
+        }
+
+        // Copies what Unity would serialize from the original: public and [SerializeField] fields of
+        // the scripts; the engine's own components override this.
+        internal virtual void CopyFrom(Component source, Func<object, object> map)
+        {
+            foreach (FieldInfo f in SerializedFields()) f.SetValue(this, map(f.GetValue(source)));
             if (this is Behaviour b) b.isEnabled = ((Behaviour)source).isEnabled;
         }
     }
