@@ -73,7 +73,7 @@ public sealed class Client : IDisposable
             if (condition()) return;
             Engine.Step(1 / 30f);
         }
-        Assert.Fail("timed out; log:\n" + string.Join("\n", Log.TakeLast(30)));
+        Assert.Fail("timed out; log:\n" + string.Join("\n", Log.Where(l => l.StartsWith("log:")).TakeLast(30)));
     }
 
     public void Do(params string[] commands)
