@@ -48,6 +48,11 @@ public static class InRoom
         c.Server.Set("small/1/players/" + player + "/hand", hand);
     }
 
+    public static Dictionary<string, object> Card(int lambang, int angka)
+    {
+        return new Dictionary<string, object> { { "lambang", lambang }, { "angka", angka } };
+    }
+
     public static int Count(Client c, string player)
     {
         return Enumerable.Range(0, 54).Count(i => c.Db("small/1/players/" + player + "/hand/" + i + "/lambang")?.ToString() != "-1");
@@ -98,5 +103,139 @@ public class PlayTests
         c.Until(() => "player1".Equals(c.Db("small/1/currentPlayer")) && "0".Equals(c.Db("small/1/place")));
         Assert.Equal("6", c.Db("small/1/currentType").ToString());
         Assert.Equal("true", c.Db("small/1/players/player1/hand/0/able"));
+    }
+}
+
+public class TurnTests
+{
+    // Makes it player0's turn on the given led suit, the table as written, and lets the scripts read it.
+    static void Turn0(Client c, int currentType, int maxNumb)
+    {
+        c.Server.Set("small/1/currentType", currentType);
+        c.Server.Set("small/1/maxNumb", maxNumb);
+        c.Server.Set("small/1/currentPlayer", "player0");
+        c.Frames(3);
+        InRoom.Run(c, () => Turn.instance.fbaseData.GetData());
+        InRoom.Run(c, () => Turn.instance.fbaseCard.CardAble(InRoom.Snapshot(), "player0", currentType, maxNumb));
+    }
+
+    // Job 23: with nothing playable the deck lights up; clicking it draws until the led suit comes,
+    // which is laid, and the rest go to the hand.
+    [Fact]
+    public void DrawUntilLedSuit()
+    {
+        using var c = InRoom.Game("bob");
+        InRoom.Hand(c, "player0", 1, 4, 1, 5);
+        c.Server.Set("small/1/deck", new Dictionary<string, object> { { "14", InRoom.Card(3, 2) }, { "15", InRoom.Card(2, 7) }, { "16", InRoom.Card(0, 1) } });
+        Turn0(c, 2, 5);
+        c.UntilShown("deckHighlight");
+        c.Do("click Deck");
+        c.Until(() => 2L.Equals(c.Db("small/1/players/player0/placeCard/lambang")));
+        Assert.Equal(7L, c.Db("small/1/players/player0/placeCard/angka"));
+        Assert.Equal(3, InRoom.Count(c, "player0"));
+        Assert.Equal(3L, c.Db("small/1/players/player0/hand/2/lambang"));
+        Assert.NotNull(c.Db("small/1/deck/16"));
+    }
+
+    // FbaseDraw and FbaseCangkul: an exhausted deck makes the player take the table, and lay nothing.
+    [Fact]
+    public void ExhaustedDeckTakesTable()
+    {
+        using var c = InRoom.Game("bob");
+        InRoom.Hand(c, "player0", 1, 4);
+        c.Server.Set("small/1/deck", new Dictionary<string, object> { { "53", InRoom.Card(3, 2) } });
+        c.Server.Set("small/1/players/player1/placeCard", InRoom.Card(2, 9));
+        c.Server.Set("small/1/place/0", InRoom.Card(2, 9));
+        c.Server.Set("small/1/maxPlayer", "player1");
+        Turn0(c, 2, 9);
+        c.Do("click Deck");
+        c.Until(() => InRoom.Count(c, "player0") == 3);
+        Assert.Equal(3L, c.Db("small/1/players/player0/hand/1/lambang"));
+        Assert.Equal(2L, c.Db("small/1/players/player0/hand/2/lambang"));
+        Assert.Equal(-1L, c.Db("small/1/players/player1/placeCard/lambang"));
+        c.Until(() => "player1".Equals(c.Db("small/1/currentPlayer")) && "6".Equals(c.Db("small/1/currentType")?.ToString()));
+    }
+
+    // Job 24: the turn clock shows on the seat; when it runs out the move is made (AutoBuang); a bot
+    // plays after a second.
+    [Fact]
+    public void TimerAndBots()
+    {
+        using var c = InRoom.Game("BOT");
+        InRoom.Hand(c, "player0", 2, 3, 2, 4);
+        InRoom.Hand(c, "player1", 2, 5, 3, 3, 3, 4);
+        Turn0(c, 6, 0);
+        c.UntilShown("stopwatch0: \"");
+        c.Seconds(4);
+        Assert.Equal(2, InRoom.Count(c, "player0"));
+        c.Until(() => InRoom.Count(c, "player0") == 1, 6);
+        c.Until(() => InRoom.Count(c, "player1") <= 2, 4);
+    }
+
+    // Job 25: an empty hand wins; with two left the other loses and the game ends; money and wins change.
+    [Fact]
+    public void WinAndLose()
+    {
+        using var c = InRoom.Game("bob");
+        c.Form("Register.php", "usernamePost", "bob", "passwordPost", "pw");
+        InRoom.Hand(c, "player0", 2, 3);
+        InRoom.Hand(c, "player1", 2, 5, 3, 3);
+        Turn0(c, 6, 0);
+        c.Do("tap Hand Card 0");
+        c.Until(() => Client.Shown("panelMenang"));
+        Assert.Equal("true", c.Db("small/1/players/player0/win"));
+        Assert.Equal("false", c.Db("small/1/players/player1/win"));
+        Assert.Equal("true", c.Db("small/1/endGame"));
+        c.UntilShown("duit0: \"1100\"");
+        Assert.Equal("ok;alice;alice;1100;1;0;5", c.Form("Login.php", "usernamePost", "alice", "passwordPost", "pw"));
+        Assert.Equal("ok;bob;bob;900;0;1;5", c.Form("Login.php", "usernamePost", "bob", "passwordPost", "pw"));
+        c.Until(() => Client.Shown("panelImageRematch"));
+    }
+
+    // Job 26: quitting the game loses it and goes to the lobby; cancel closes the menu.
+    [Fact]
+    public void QuitFromGame()
+    {
+        using var c = InRoom.Game("bob");
+        c.Do("click OnClickQuitMenu");
+        Assert.True(Client.Shown("panelQuit"));
+        c.Do("click OnClickCancel");
+        Assert.False(Client.Shown("panelQuit"));
+        c.Do("key escape", "click OnClickQuitFromGame");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        Assert.Equal("false", c.Db("small/1/players/player0/win"));
+        Assert.Equal("true", c.Db("small/1/players/player1/win"));
+        Assert.Equal("ok;alice;alice;900;0;1;5", c.Form("Login.php", "usernamePost", "alice", "passwordPost", "pw"));
+    }
+
+    // Job 26: pausing marks the seat away and hands the count on; an away seat is played for once,
+    // then put out at its second miss.
+    [Fact]
+    public void AwaySeat()
+    {
+        using var c = InRoom.Game("bob", "carol");
+        c.Do("pause");
+        Assert.Equal("true", c.Db("small/1/players/player0/quit/onQuit"));
+        Assert.Equal("false", c.Db("small/1/players/player0/counting"));
+        Assert.Contains("true", new[] { c.Db("small/1/players/player1/counting"), c.Db("small/1/players/player2/counting") });
+        c.Do("resume");
+        Assert.Equal("false", c.Db("small/1/players/player0/quit/onQuit"));
+    }
+
+    [Fact]
+    public void AwaySeatIsPutOutAtSecondMiss()
+    {
+        using var c = InRoom.Game("bob", "BOT");
+        InRoom.Hand(c, "player0", 2, 3, 2, 4, 2, 6);
+        InRoom.Hand(c, "player1", 2, 5, 2, 7, 2, 8);
+        InRoom.Hand(c, "player2", 3, 5, 3, 7, 3, 8);
+        c.Server.Set("small/1/players/player1/quit/onQuit", "true");
+        Turn0(c, 6, 0);
+        c.Do("tap Hand Card 0");
+        c.Until(() => "1".Equals(c.Db("small/1/players/player1/quit/count")), 12);
+        Assert.Equal(2, InRoom.Count(c, "player1"));
+        c.Until(() => "false".Equals(c.Db("small/1/players/player1/win")), 60);
+        Assert.Equal("2", c.Db("small/1/players/player1/quit/count"));
+        Assert.Equal(0, InRoom.Count(c, "player1"));
     }
 }

@@ -33,7 +33,7 @@ namespace Firebase.Database
     public sealed class FirebaseDatabase
     {
         static FirebaseDatabase instance;
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = Loopback.Client();
 
         readonly string url;
         long seq = -1;

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -15,7 +16,7 @@ public sealed class StubServer
 {
     const int KeptWrites = 20000;
 
-    readonly HttpListener listener = new HttpListener();
+    readonly TcpListener listener;
     readonly object gate = new object();
     object root;
     long seq;
@@ -41,14 +42,14 @@ public sealed class StubServer
 
     public StubServer(int port)
     {
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
+        new Thread(Accept) { IsBackground = true }.Start();
     }
 
     public void Stop()
     {
-        listener.Close();
+        listener.Stop();
     }
 
     // The tree as it is now, for a look from outside.
@@ -63,36 +64,76 @@ public sealed class StubServer
         lock (gate) Apply(path, Tree.Normalize(value));
     }
 
-    void Serve()
+    void Accept()
     {
-        while (listener.IsListening)
+        while (true)
         {
-            HttpListenerContext context;
+            TcpClient client;
             try
             {
-                context = listener.GetContext();
+                client = listener.AcceptTcpClient();
             }
             catch (Exception)
             {
                 return;
             }
+            client.NoDelay = true;
+            new Thread(() => Serve(client)) { IsBackground = true }.Start();
+        }
+    }
+
+    // Plain HTTP/1.1 with keep-alive: a request line, headers, a body of Content-Length bytes.
+    void Serve(TcpClient client)
+    {
+        using (client)
+        using (NetworkStream stream = client.GetStream())
+        {
+            var reader = new BinaryReader(stream);
             try
             {
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                string path = context.Request.Url.AbsolutePath;
-                string answer;
-                lock (gate) answer = path.StartsWith("/db") ? Database(context.Request, body) : Accounts(path, body);
-                byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                context.Response.ContentType = "text/plain; charset=utf-8";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                while (true)
+                {
+                    string requestLine = ReadLine(stream);
+                    if (string.IsNullOrEmpty(requestLine)) return;
+                    int length = 0;
+                    string header;
+                    while (!string.IsNullOrEmpty(header = ReadLine(stream)))
+                    {
+                        if (header.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(header.Substring(15).Trim());
+                    }
+                    string body = Encoding.UTF8.GetString(reader.ReadBytes(length));
+                    var target = new Uri("http://127.0.0.1" + requestLine.Split(' ')[1]);
+                    string answer;
+                    int status = 200;
+                    try
+                    {
+                        lock (gate) answer = target.AbsolutePath.StartsWith("/db") ? Database(target.Query, body) : Accounts(target.AbsolutePath, body);
+                    }
+                    catch (Exception e)
+                    {
+                        status = 500;
+                        answer = e.Message;
+                    }
+                    byte[] content = Encoding.UTF8.GetBytes(answer);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " OK\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " + content.Length + "\r\n\r\n");
+                    stream.Write(head.Concat(content).ToArray());
+                }
             }
-            catch (Exception e)
+            catch (IOException)
             {
-                context.Response.StatusCode = 500;
-                Console.WriteLine("error: " + e.Message);
             }
-            context.Response.Close();
         }
+    }
+
+    static string ReadLine(Stream stream)
+    {
+        var line = new StringBuilder();
+        int b;
+        while ((b = stream.ReadByte()) >= 0 && b != '\n')
+        {
+            if (b != '\r') line.Append((char)b);
+        }
+        return b < 0 && line.Length == 0 ? null : line.ToString();
     }
 
     void Apply(string path, object value)
@@ -102,9 +143,10 @@ public sealed class StubServer
         if (writes.Count > KeptWrites) writes.RemoveRange(0, writes.Count - KeptWrites);
     }
 
-    string Database(HttpListenerRequest request, string body)
+    string Database(string query, string body)
     {
-        long since = long.Parse(request.QueryString["since"] ?? "-1");
+        string sinceField = query.Split('?', '&').FirstOrDefault(q => q.StartsWith("since="));
+        long since = sinceField == null ? -1 : long.Parse(sinceField.Substring(6));
         if (body.Length > 0)
         {
             using JsonDocument doc = JsonDocument.Parse(body);

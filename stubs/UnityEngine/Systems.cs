@@ -207,7 +207,7 @@ namespace UnityEngine
     // Posts the form at once to the GAME_SERVER address, keeping the path of the given URL.
     public sealed class WWW : YieldInstruction
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = Loopback.Client();
 
         public string text = "";
         public string error;
@@ -227,6 +227,24 @@ namespace UnityEngine
             {
                 error = e.Message;
             }
+        }
+    }
+
+    // An HTTP client that sends small requests at once (no Nagle delay) to the servers on loopback.
+    public static class Loopback
+    {
+        public static HttpClient Client()
+        {
+            var handler = new SocketsHttpHandler
+            {
+                ConnectCallback = async (context, token) =>
+                {
+                    var socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp) { NoDelay = true };
+                    await socket.ConnectAsync(context.DnsEndPoint, token);
+                    return new System.Net.Sockets.NetworkStream(socket, true);
+                }
+            };
+            return new HttpClient(handler);
         }
     }
 
