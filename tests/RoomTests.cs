@@ -65,6 +65,17 @@ public static class InRoom
         c.Frames(frames);
     }
 
+    // Makes it player0's turn on the given led suit, the table as written, and lets the scripts read it.
+    public static void Turn0(Client c, int currentType, int maxNumb)
+    {
+        c.Server.Set("small/1/currentType", currentType);
+        c.Server.Set("small/1/maxNumb", maxNumb);
+        c.Server.Set("small/1/currentPlayer", "player0");
+        c.Frames(3);
+        InRoom.Run(c, () => Turn.instance.fbaseData.GetData());
+        InRoom.Run(c, () => Turn.instance.fbaseCard.CardAble(InRoom.Snapshot(), "player0", currentType, maxNumb));
+    }
+
     public static DataSnapshot Snapshot()
     {
         return FirebaseDatabase.DefaultInstance.GetReference("small").GetValueAsync().Result;
@@ -108,17 +119,6 @@ public class PlayTests
 
 public class TurnTests
 {
-    // Makes it player0's turn on the given led suit, the table as written, and lets the scripts read it.
-    static void Turn0(Client c, int currentType, int maxNumb)
-    {
-        c.Server.Set("small/1/currentType", currentType);
-        c.Server.Set("small/1/maxNumb", maxNumb);
-        c.Server.Set("small/1/currentPlayer", "player0");
-        c.Frames(3);
-        InRoom.Run(c, () => Turn.instance.fbaseData.GetData());
-        InRoom.Run(c, () => Turn.instance.fbaseCard.CardAble(InRoom.Snapshot(), "player0", currentType, maxNumb));
-    }
-
     // Job 23: with nothing playable the deck lights up; clicking it draws until the led suit comes,
     // which is laid, and the rest go to the hand.
     [Fact]
@@ -127,7 +127,7 @@ public class TurnTests
         using var c = InRoom.Game("bob");
         InRoom.Hand(c, "player0", 1, 4, 1, 5);
         c.Server.Set("small/1/deck", new Dictionary<string, object> { { "14", InRoom.Card(3, 2) }, { "15", InRoom.Card(2, 7) }, { "16", InRoom.Card(0, 1) } });
-        Turn0(c, 2, 5);
+        InRoom.Turn0(c, 2, 5);
         c.UntilShown("deckHighlight");
         c.Do("click Deck");
         c.Until(() => 2L.Equals(c.Db("small/1/players/player0/placeCard/lambang")));
@@ -147,7 +147,7 @@ public class TurnTests
         c.Server.Set("small/1/players/player1/placeCard", InRoom.Card(2, 9));
         c.Server.Set("small/1/place/0", InRoom.Card(2, 9));
         c.Server.Set("small/1/maxPlayer", "player1");
-        Turn0(c, 2, 9);
+        InRoom.Turn0(c, 2, 9);
         c.Do("click Deck");
         c.Until(() => InRoom.Count(c, "player0") == 3);
         Assert.Equal(3L, c.Db("small/1/players/player0/hand/1/lambang"));
@@ -164,7 +164,7 @@ public class TurnTests
         using var c = InRoom.Game("BOT");
         InRoom.Hand(c, "player0", 2, 3, 2, 4);
         InRoom.Hand(c, "player1", 2, 5, 3, 3, 3, 4);
-        Turn0(c, 6, 0);
+        InRoom.Turn0(c, 6, 0);
         c.UntilShown("stopwatch0: \"");
         c.Seconds(4);
         Assert.Equal(2, InRoom.Count(c, "player0"));
@@ -180,7 +180,7 @@ public class TurnTests
         c.Form("Register.php", "usernamePost", "bob", "passwordPost", "pw");
         InRoom.Hand(c, "player0", 2, 3);
         InRoom.Hand(c, "player1", 2, 5, 3, 3);
-        Turn0(c, 6, 0);
+        InRoom.Turn0(c, 6, 0);
         c.Do("tap Hand Card 0");
         c.Until(() => Client.Shown("panelMenang"));
         Assert.Equal("true", c.Db("small/1/players/player0/win"));
@@ -230,12 +230,90 @@ public class TurnTests
         InRoom.Hand(c, "player1", 2, 5, 2, 7, 2, 8);
         InRoom.Hand(c, "player2", 3, 5, 3, 7, 3, 8);
         c.Server.Set("small/1/players/player1/quit/onQuit", "true");
-        Turn0(c, 6, 0);
+        InRoom.Turn0(c, 6, 0);
         c.Do("tap Hand Card 0");
         c.Until(() => "1".Equals(c.Db("small/1/players/player1/quit/count")), 12);
         Assert.Equal(2, InRoom.Count(c, "player1"));
         c.Until(() => "false".Equals(c.Db("small/1/players/player1/win")), 60);
         Assert.Equal("2", c.Db("small/1/players/player1/quit/count"));
         Assert.Equal(0, InRoom.Count(c, "player1"));
+    }
+}
+
+public class AfterGameTests
+{
+    // Job 27: both choose rematch; at the end of the rematch clock both are seated again and dealt.
+    [Fact]
+    public void Rematch()
+    {
+        using var c = InRoom.Game("bob");
+        InRoom.Hand(c, "player0", 2, 3);
+        InRoom.Hand(c, "player1", 2, 5, 3, 3);
+        InRoom.Turn0(c, 6, 0);
+        c.Do("tap Hand Card 0");
+        c.Until(() => Client.Shown("panelMenang"));
+        c.Do("click OnClickRematch");
+        c.Until(() => "alice".Equals(c.Db("small/1/rematch/players/player0/username")));
+        c.Server.Set("small/1/rematch/players/player1", new Dictionary<string, object> { { "username", "bob" }, { "nickname", "bob" }, { "duit", "900" } });
+        c.UntilShown("stopwatchRematch");
+        c.Until(() => "true".Equals(c.Db("small/1/rematch/startRematch")), 30);
+        c.Until(() => Engine.ActiveScene == "inroom" && c.Screen().Contains("Hand Card 6"));
+        Assert.Equal("bob", c.Db("small/1/players/player1/username"));
+        Assert.Equal("null", c.Db("small/1/players/player1/win"));
+        Assert.Null(c.Db("small/1/rematch/players"));
+        Assert.Equal(7, InRoom.Count(c, "player1"));
+        Assert.Equal("player0", Room.player);
+    }
+
+    // Job 27: leaving after the game goes to the lobby.
+    [Fact]
+    public void LeaveAfterGame()
+    {
+        using var c = InRoom.Game("bob");
+        InRoom.Hand(c, "player0", 2, 3);
+        InRoom.Turn0(c, 6, 0);
+        c.Do("tap Hand Card 0");
+        c.Until(() => Client.Shown("panelMenang"));
+        c.Do("click OnClickKeluar");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        Assert.Equal(1L, c.Db("small/1/rematch/refuse"));
+    }
+
+    // Job 28: another human's seat offers add friend unless already friends; cancel, then add.
+    [Fact]
+    public void AddFriend()
+    {
+        using var c = InRoom.Game("bob", "carol");
+        c.Form("AddFriend.php", "usernamePost", "carol", "usernameFriend", "alice");
+        InRoom.Run(c, () => UnityEngine.SceneManagement.SceneManager.LoadScene("inroom"));
+        c.UntilShown("AddFriend1");
+        Assert.DoesNotContain("AddFriend2", c.Screen());
+        c.Do("click AddFriend1");
+        Assert.Equal("Add bob As Friend ?", Client.Find<Text>("addFriendText").text);
+        c.Do("click ButtonCancelAddFriend", "click AddFriend1", "click ButtonAddFriend");
+        Assert.False(Client.Shown("panelAddFriend"));
+        Assert.False(Client.Shown("AddFriend1"));
+        Assert.Equal("true", c.Form("CheckFriend.php", "usernamePost", "alice", "usernameFriend", "bob"));
+    }
+
+    // Job 21: a client that starts again while its game runs is taken back to it.
+    [Fact]
+    public void BackToRoom()
+    {
+        using var c = InRoom.Game("bob");
+        c.Restart("login");
+        c.Until(() => Engine.ActiveScene == "inroom");
+        Assert.Equal("player0", Room.player);
+        Assert.Equal("1", Room.number);
+        c.UntilShown("Hand Card 6");
+    }
+
+    // Job 29: the Facebook Pay menu answers unpaid.
+    [Fact]
+    public void PayIsRefused()
+    {
+        using var c = new Client("pay");
+        c.Do("type Product sword", "click Call Pay");
+        c.UntilShown("Result: Error: payment not completed: sword");
     }
 }
