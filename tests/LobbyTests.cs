@@ -5,11 +5,11 @@ using Xunit;
 
 public class LobbyTests
 {
-    static Dictionary<string, object> Seat(string username)
+    public static Dictionary<string, object> Seat(string username, string nickname = null)
     {
         return new Dictionary<string, object>
         {
-            { "username", username }, { "nickname", username }, { "duit", "1000" }, { "win", "null" }, { "counting", "false" },
+            { "username", username }, { "nickname", nickname ?? username }, { "duit", "1000" }, { "win", "null" }, { "counting", "false" }, { "hand", "0" },
             { "placeCard", new Dictionary<string, object> { { "lambang", "-1" }, { "angka", "-1" } } },
             { "quit", new Dictionary<string, object> { { "onQuit", "false" }, { "count", "0" } } }
         };
@@ -258,24 +258,31 @@ public class SocialTests
         Assert.False(Client.Shown("panelSocial"));
     }
 
-    // Job 19: chat lines from the database, own on the right, a friend's new line live, empty sends nothing.
+    // Job 19: chat lines from the database; a Facebook user who changed the nickname sees own lines on
+    // the right, the friend's new line appears live on the left; empty text sends nothing.
     [Fact]
     public void Chat()
     {
         using var c = new Client();
-        Friends(c);
-        c.Do("click OnClickSocial");
+        c.Form("Register.php", "usernamePost", "carol", "passwordPost", "pw");
+        c.Form("AddFriend.php", "usernamePost", "carol", "usernameFriend", "10001");
+        System.Environment.SetEnvironmentVariable("FB_USER_ID", "10001");
+        c.Do("click FBlogin");
+        c.Until(() => Engine.ActiveScene == "lobby");
+        c.Frames(3);
+        c.Do("click ButtonPanelChangeNickname", "type inputChangeNickname Budi", "click ButtonNewNickname");
+        c.Until(() => User.nickname == "Budi");
+        c.Do("click ButtonCloseNicknameTaken", "click OnClickSocial");
         c.UntilShown("Friend carol");
-        c.Do("click Friend carol");
         c.Do("click SendChat");
-        Assert.Null(c.Db("chat/2/0"));
+        Assert.Null(c.Db("chat/1/0"));
         c.Do("type sendChatText hello carol", "click SendChat");
         c.UntilShown("\"hello carol\" [right]");
-        Assert.Equal("alice", c.Db("chat/2/0/from"));
-        c.Server.Set("chat/2/1/from", "carol");
-        c.Server.Set("chat/2/1/message", "hi alice");
-        c.UntilShown("\"hi alice\"");
-        Assert.DoesNotContain("\"hi alice\" [right]", c.Screen());
+        Assert.Equal("10001", c.Db("chat/1/0/from"));
+        c.Server.Set("chat/1/1/from", "carol");
+        c.Server.Set("chat/1/1/message", "hi budi");
+        c.UntilShown("\"hi budi\"");
+        Assert.DoesNotContain("\"hi budi\" [right]", c.Screen());
     }
 
     // Job 20: delete friend asks first, calls DeleteFriend.php and rebuilds the list.

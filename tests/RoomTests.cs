@@ -17,13 +17,7 @@ public static class InRoom
         c.UntilShown("pemain : 1");
         for (int i = 0; i < others.Length; i++)
         {
-            var seat = new Dictionary<string, object>
-            {
-                { "hand", "0" }, { "username", others[i] }, { "nickname", others[i] == "BOT" ? "BOT" + (i + 1) : others[i] },
-                { "duit", "1000" }, { "counting", "false" }, { "win", "null" },
-                { "placeCard", new Dictionary<string, object> { { "lambang", "-1" }, { "angka", "-1" } } },
-                { "quit", new Dictionary<string, object> { { "onQuit", "false" }, { "count", "0" } } }
-            };
+            var seat = LobbyTests.Seat(others[i], others[i] == "BOT" ? "BOT" + (i + 1) : others[i]);
             c.Server.Set("small/1/players/player" + (i + 1), seat);
         }
         c.UntilShown("pemain : " + (others.Length + 1));
