@@ -5,7 +5,7 @@ using Xunit;
 
 public class LobbyTests
 {
-    public static Dictionary<string, object> Seat(string username, string nickname = null)
+    internal static Dictionary<string, object> Seat(string username, string nickname = null)
     {
         return new Dictionary<string, object>
         {
@@ -16,7 +16,7 @@ public class LobbyTests
     }
 
     // A room written as another client's FireBasePlayer and SettingData would write it.
-    public static void OtherRoom(Client c, string number, int totalPlayer, params string[] players)
+    internal static void OtherRoom(Client c, string number, int totalPlayer, params string[] players)
     {
         c.Server.Set("small/" + number + "/statusbermain", "false");
         c.Server.Set("small/" + number + "/totalPlayer", totalPlayer);
