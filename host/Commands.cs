@@ -28,7 +28,8 @@ public static class Commands
                 break;
             case "drag":
                 GameObject dragged = Find(rest);
-                if (dragged != null) Engine.Enqueue(() => { foreach (IBeginDragHandler h in Handlers(dragged)) h.OnBeginDrag(new PointerEventData()); });
+                IBeginDragHandler handler = dragged?.GetComponent<IBeginDragHandler>();
+                if (handler != null) Engine.Enqueue(() => handler.OnBeginDrag(new PointerEventData()));
                 break;
             case "key":
                 if (rest == "escape") Engine.Enqueue(() => Input.PressKey(KeyCode.Escape));
@@ -38,12 +39,6 @@ public static class Commands
             case "resume": Engine.Enqueue(() => Engine.Pause(false)); break;
             default: Engine.Output("unknown command: " + verb); break;
         }
-    }
-
-    static IEnumerable<IBeginDragHandler> Handlers(GameObject go)
-    {
-        IBeginDragHandler h = go.GetComponent<IBeginDragHandler>();
-        if (h != null) yield return h;
     }
 
     static GameObject Find(string name, Func<GameObject, bool> fits = null)

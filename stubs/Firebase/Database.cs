@@ -204,8 +204,6 @@ namespace Firebase.Database
             this.path = path;
         }
 
-        public string Key { get { return path.Length == 0 ? null : path[path.Length - 1]; } }
-
         public DatabaseReference Child(string pathString)
         {
             if (pathString == null) throw new ArgumentNullException(nameof(pathString));

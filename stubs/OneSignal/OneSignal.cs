@@ -8,7 +8,6 @@ public class OneSignal
     public static OSInFocusDisplayOption inFocusDisplayType;
     public static string appId;
     public static bool initialized;
-    static NotificationOpened openedHandler;
 
     public static UnityBuilder StartInit(string appId)
     {
@@ -20,7 +19,6 @@ public class OneSignal
     {
         public UnityBuilder HandleNotificationOpened(NotificationOpened handler)
         {
-            openedHandler = handler;
             return this;
         }
 
@@ -31,11 +29,7 @@ public class OneSignal
     }
 }
 
-public class OSNotification
-{
-    public bool shown;
-    public string androidNotificationId;
-}
+public class OSNotification { }
 
 public enum OSNotificationPermission { NotDetermined, Denied, Authorized }
 

@@ -284,7 +284,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Quaternion rotation = Quaternion.identity;
-        public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
@@ -332,7 +331,6 @@ namespace UnityEngine
             var r = (RectTransform)this;
             localPosition = t.localPosition;
             rotation = t.rotation;
-            localScale = t.localScale;
             r.sizeDelta = t.sizeDelta;
             r.anchorMin = t.anchorMin;
             r.anchorMax = t.anchorMax;

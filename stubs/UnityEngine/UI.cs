@@ -4,10 +4,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public class Texture2D : Object
-    {
-        public Texture2D(int width, int height) { }
-    }
+    public class Texture2D : Object { }
 
     public class Sprite : Object
     {
