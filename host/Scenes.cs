@@ -202,7 +202,7 @@ public static class Scenes
         ui.panelSetting = Obj("panelSetting", c, false);
         p = ui.panelSetting.transform;
         Button mute = Btn("Mute", p, ui.Mute);
-        ui.check = Obj("check", mute.transform);
+        ui.check = Label("check", mute.transform, "✓").gameObject;
         Btn("About", p, ui.About);
         Btn("OnClickCloseSetting", p, ui.OnClickCloseSetting);
 

@@ -188,10 +188,10 @@ public class LobbyPanelTests
         c.LogIn("alice");
         c.Do("click OnClickSetting", "click Mute");
         Assert.Equal(1, PlayerPrefs.GetInt("mute"));
-        Assert.True(Client.Shown("check"));
+        Assert.Contains("check:", c.Screen());
         Assert.Equal(0, Sound.instance.click.volume);
         c.Do("click Mute");
-        Assert.False(Client.Shown("check"));
+        Assert.DoesNotContain("check:", c.Screen());
         Assert.Equal(1, Sound.instance.click.volume);
         c.Do("click About");
         Assert.Contains("open url: www.studio.example", c.Log);

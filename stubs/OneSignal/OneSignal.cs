@@ -33,14 +33,7 @@ public class OSNotification { }
 
 public enum OSNotificationPermission { NotDetermined, Denied, Authorized }
 
-namespace OneSignalPush.MiniJSON
-{
-    // The scripts name this namespace of the SDK; nothing in it is called.
-    public static class Json { }
-}
+// The scripts name these namespaces of the SDK and its samples; nothing in them is called.
+namespace OneSignalPush.MiniJSON { }
 
-namespace NotificationSamples
-{
-    // The scripts name this namespace of the SDK samples; nothing in it is called.
-    public static class NotificationSamplesNamespace { }
-}
+namespace NotificationSamples { }
