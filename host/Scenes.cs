@@ -375,6 +375,7 @@ public static class Scenes
         Click click = input.AddComponent<Click>();
         click.eventSystem = Obj("EventSystem").AddComponent<EventSystem>();
         click.panel = new GameObject[0];
+        click.layerMask = new LayerMask { value = 1 }; // the cards' layer, Default
 
         ui.timer = timer;
         Btn("OnClickQuitMenu", c, ui.OnClickQuitMenu);

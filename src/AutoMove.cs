@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 using Firebase.Unity.Editor;
 using Firebase.Database;
 using Firebase;
+using Firebase.Extensions;
 
 public class AutoMove : MonoBehaviour
 {
@@ -33,7 +34,7 @@ public class AutoMove : MonoBehaviour
 
 		int ableCount = 0;
 
-		FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+		FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
 		{
 			if (task.IsFaulted)
 			{

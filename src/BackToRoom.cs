@@ -5,6 +5,7 @@ using Firebase.Unity.Editor;
 using Firebase.Database;
 using Firebase;
 using UnityEngine.SceneManagement;
+using Firebase.Extensions;
 
 public class BackToRoom : MonoBehaviour
 {
@@ -24,7 +25,7 @@ public class BackToRoom : MonoBehaviour
 
     void ToRooom()
     {
-        FirebaseDatabase.DefaultInstance.RootReference.GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.RootReference.GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
@@ -34,7 +35,7 @@ public class BackToRoom : MonoBehaviour
             {
                 DataSnapshot snapshot = task.Result;
 
-                Dictionary<string, object> datas = snapshot.Value as Dictionary<string, object>;
+                Dictionary<string, object> datas = snapshot.Value as Dictionary<string, object> ?? new Dictionary<string, object>();
 
                 foreach (KeyValuePair<string, object> pair in datas)
                 {

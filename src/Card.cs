@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Firebase.Unity.Editor;
 using Firebase.Database;
 using Firebase;
+using Firebase.Extensions;
 
 public class Card : MonoBehaviour
 {
@@ -80,7 +81,7 @@ public class Card : MonoBehaviour
 
 	private void SetEnabler()
 	{
-		FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+		FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
 		{
 			if (task.IsFaulted)
 			{
@@ -123,7 +124,7 @@ public class Card : MonoBehaviour
 		{
 			if (e.Snapshot.Value != null)
 			{
-				FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+				FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
 				{
 					if (task.IsFaulted)
 					{

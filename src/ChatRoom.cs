@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Firebase.Database;
+using Firebase.Extensions;
 
 public class ChatRoom : MonoBehaviour
 {
@@ -54,7 +55,7 @@ public class ChatRoom : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
                 .GetReference("chat")
-                .GetValueAsync().ContinueWith(task =>
+                .GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task.IsFaulted)
                     {

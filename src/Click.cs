@@ -17,7 +17,7 @@ public class Click : MonoBehaviour
 			{ 
 				Vector2 touchPos = Camera.main.ScreenToWorldPoint( Input.GetTouch(i).position );
 
-				RaycastHit2D[] hits = Physics2D.RaycastAll(touchPos, Vector2.zero, (int)layerMask);
+				RaycastHit2D[] hits = Physics2D.RaycastAll(touchPos, Vector2.zero, rayLength, (int)layerMask);
 
 				if (hits.Length > 0)
 				{

@@ -4,6 +4,7 @@ using Firebase.Database;
 using Firebase.Unity.Editor;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Firebase.Extensions;
 
 public class EnterRoom : MonoBehaviour
 {
@@ -133,7 +134,7 @@ public class EnterRoom : MonoBehaviour
         // listeners start reacting.
         FirebaseDatabase.DefaultInstance
        .GetReference(Room.type)
-       .GetValueAsync().ContinueWith(task =>
+       .GetValueAsync().ContinueWithOnMainThread(task =>
        {
            if (task.IsFaulted)
            {
@@ -159,13 +160,13 @@ public class EnterRoom : MonoBehaviour
                pemain = int.Parse(snapshot.Child(Room.number).
                  Child("players").ChildrenCount.ToString());
 
-               // These panel changes run inside the ContinueWith callback instead of straight from
-               // the button handler.
+               // These panel changes run in the read's main-thread continuation instead of straight
+               // from the button handler.
                panelJumlahPemain.SetActive(false);
                panelWaiting.SetActive(true);
 
                //ketika jumlah pemain sudah full maka init game atau membagi starting card dan bulatan nyawa
-               if (pemain == int.Parse(snapshot.Child(Room.type).Child(Room.number).Child("players").ChildrenCount.ToString()))
+               if (pemain == int.Parse(snapshot.Child(Room.number).Child("totalPlayer").Value.ToString()))
                {
                    SettingData.instance.SetData();
                }
@@ -192,7 +193,7 @@ public class EnterRoom : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
            .GetReference(Room.type)
-           .GetValueAsync().ContinueWith(task =>
+           .GetValueAsync().ContinueWithOnMainThread(task =>
            {
                if (task.IsFaulted)
                {
@@ -239,7 +240,10 @@ public class EnterRoom : MonoBehaviour
 
         // Listeners must be detached while Room.type and Room.number still hold values, since
         // RemoveValueChanged builds its paths from them.
-        RemoveValueChanged();
+        if (Room.type != null)
+        {
+            RemoveValueChanged();
+        }
 
         Room.type = null;
         Room.player = null;
@@ -255,7 +259,7 @@ public class EnterRoom : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
                .GetReference(Room.type).Child(Room.number)
-               .GetValueAsync().ContinueWith(task =>
+               .GetValueAsync().ContinueWithOnMainThread(task =>
                {
                    if (task.IsFaulted)
                    {
@@ -334,7 +338,7 @@ public class EnterRoom : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
               .GetReference(Room.type).Child(Room.number)
-              .GetValueAsync().ContinueWith(task =>
+              .GetValueAsync().ContinueWithOnMainThread(task =>
               {
                   if (task.IsFaulted)
                   {

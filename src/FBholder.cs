@@ -123,6 +123,13 @@ public class FBholder : MonoBehaviour
         yield return getData;
 
         string[] userData = getData.text.Trim().Split(';');
+        if (userData.Length < 6)
+        {
+            login.loading.SetActive(false);
+            login.panelMessage.SetActive(true);
+            login.message.text = getData.error ?? getData.text.Trim();
+            yield break;
+        }
 
         User.username = username;
         User.nickname = userData[1];

@@ -6,6 +6,7 @@ using Firebase.Database;
 using Firebase;
 using Firebase.Unity.Editor;
 using tangkas;
+using Firebase.Extensions;
 
 public class FireBaseCard : MonoBehaviour
 {
@@ -42,7 +43,7 @@ public class FireBaseCard : MonoBehaviour
             {
                 FirebaseDatabase.DefaultInstance
                     .GetReference(Room.type)
-                    .GetValueAsync().ContinueWith(task =>
+                    .GetValueAsync().ContinueWithOnMainThread(task =>
                     {
                         if (task.IsFaulted)
                         {
@@ -87,7 +88,7 @@ public class FireBaseCard : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
        .GetReference(Room.type)
-       .GetValueAsync().ContinueWith(task =>
+       .GetValueAsync().ContinueWithOnMainThread(task =>
        {
            if (task.IsFaulted)
            {
@@ -153,7 +154,7 @@ public class FireBaseCard : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
          .GetReference(Room.type)
-         .GetValueAsync().ContinueWith(task =>
+         .GetValueAsync().ContinueWithOnMainThread(task =>
          {
              if (task.IsFaulted)
              {
@@ -237,7 +238,7 @@ public class FireBaseCard : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
          .GetReference(Room.type)
-         .GetValueAsync().ContinueWith(task =>
+         .GetValueAsync().ContinueWithOnMainThread(task =>
          {
              if (task.IsFaulted)
              {
@@ -333,6 +334,7 @@ public class FireBaseCard : MonoBehaviour
                                    Child(handIndex.ToString()).Child("angka").SetValueAsync(angka);
                             //tambah kolom onhandcard
                             handIndex++;
+                            fbaseData.handCount = fbaseData.handCount + 1;
                         }
                      }
                 }

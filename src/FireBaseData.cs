@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Firebase.Database;
 using Image = UnityEngine.UI.Image;
+using Firebase.Extensions;
 
 public class FireBaseData : MonoBehaviour
 {
@@ -89,7 +90,7 @@ public class FireBaseData : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
             .GetReference(Room.type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -102,7 +103,7 @@ public class FireBaseData : MonoBehaviour
                     for (int i = 0; i < playerCount; i++)
                     {
                         string user = snapshot.Child(Room.number).Child("players").Child("player" + i).Child("username")
-                            .Value.ToString();
+                            .Value?.ToString();
                         if (user!=null)
                         {
                             username["player"+i] = user;
@@ -120,7 +121,7 @@ public class FireBaseData : MonoBehaviour
 
         FirebaseDatabase.DefaultInstance
             .GetReference(Room.type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -175,7 +176,7 @@ public class FireBaseData : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
             .GetReference(Room.type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -452,5 +453,6 @@ public class FireBaseData : MonoBehaviour
         }
         reference.Child(Room.type).Child(Room.number).Child("players").Child(Room.player)
             .Child("win").ValueChanged -= PanelWinOrLose;
+        reference.Child(Room.type).Child(Room.number).ValueChanged -= DeleteRoom;
     }
 }

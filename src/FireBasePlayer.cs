@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Firebase.Database;
 using UnityEngine.SceneManagement;
 using Button = UnityEngine.UI.Button;
+using Firebase.Extensions;
 
 public class FireBasePlayer : MonoBehaviour
 {
@@ -58,11 +59,12 @@ public class FireBasePlayer : MonoBehaviour
         enterRoom.panelLoading.SetActive(true);
         FirebaseDatabase.DefaultInstance
             .GetReference(roomtype)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
                     print("EROR");
+                    enterRoom.panelLoading.SetActive(false);
                 }
                 else if (task.IsCompleted)
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Firebase.Database;
 using UnityEngine;
 using UnityEngine.UI;
+using Firebase.Extensions;
 
 public class FriendButton : MonoBehaviour
 {
@@ -72,7 +73,7 @@ public class FriendButton : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
             .GetReference("chat")
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -91,17 +92,20 @@ public class FriendButton : MonoBehaviour
             });
     }
 
+    void OnDestroy()
+    {
+        reference.Child("chat").Child(friendID).ChildAdded -= GetMessage;
+    }
+
     public void Message()
     {
         ChatRoom.instance.ShowMessage(friendID,friendUsername,friendNickname,chatCount,from,msg,transform.GetSiblingIndex());
     }
     void GetMessage(object sender, ChildChangedEventArgs e)
     {
-        from.Clear();
-        msg.Clear();
         FirebaseDatabase.DefaultInstance
             .GetReference("chat")
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -111,6 +115,8 @@ public class FriendButton : MonoBehaviour
                 {
                     DataSnapshot snapshot = task.Result;
                     chatCount = int.Parse(snapshot.Child(friendID).ChildrenCount.ToString());
+                    from.Clear();
+                    msg.Clear();
                     for (int i = 0; i < chatCount; i++)
                     {
                         from.Add(snapshot.Child(friendID).Child(i.ToString()).Child("from").Value.ToString());

@@ -109,7 +109,7 @@ public class Login : MonoBehaviour
 
     IEnumerator CheckLogin(string username, string password)
     {
-        string url = "http://game-server.example/php/Login.php";
+        string url = "https://game-server.example/php/Login.php";
 
         WWWForm form = new WWWForm();
         form.AddField("usernamePost", username);
@@ -118,12 +118,16 @@ public class Login : MonoBehaviour
         WWW getData = new WWW(url, form);
         yield return getData;
 
-        if (username != null || password != null)
+        if (username != "" && password != "")
         {
 
             if (getData.text.Trim() == "password incorrect" || getData.text.Trim() == "username not found")
             {
                 ShowMessage(getData.text.Trim());
+            }
+            else if (getData.text.Trim().Split(';').Length < 7)
+            {
+                ShowMessage(getData.error ?? getData.text.Trim());
             }
             else
             {
@@ -164,7 +168,7 @@ public class Login : MonoBehaviour
         
             if (username != "BOT" && username != "BOT1" && username != "BOT2" && username != "BOT3")
             {
-                string url = "http://game-server.example/php/Register.php";
+                string url = "https://game-server.example/php/Register.php";
 
                 WWWForm form = new WWWForm();
                 form.AddField("usernamePost", username);
@@ -173,7 +177,7 @@ public class Login : MonoBehaviour
                 WWW getData = new WWW(url, form);
                 yield return getData;
 
-                if (getData.text.Trim() != "username already taken")
+                if (getData.error == null && getData.text.Trim() != "username already taken")
                 {
                     panelLogin.SetActive(true);
                     panelRegister.SetActive(false);
@@ -184,7 +188,7 @@ public class Login : MonoBehaviour
                 }
                 else
                 {
-                    ShowMessage(getData.text); //TAMPILKAN PANEL MESSAGE 
+                    ShowMessage(getData.error ?? getData.text); //TAMPILKAN PANEL MESSAGE 
                 }
             }
             else

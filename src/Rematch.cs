@@ -4,6 +4,7 @@ using UnityEngine.SceneManagement;
 using Firebase;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 
 public class Rematch : MonoBehaviour
 {
@@ -90,7 +91,7 @@ public class Rematch : MonoBehaviour
     }
     void FbaseTimer()
     {
-        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
@@ -114,7 +115,7 @@ public class Rematch : MonoBehaviour
 
     public void SetRematch()
     {
-        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
@@ -152,7 +153,7 @@ public class Rematch : MonoBehaviour
 
     void AddRematch(object sender, ChildChangedEventArgs e)
     {
-        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
@@ -172,7 +173,7 @@ public class Rematch : MonoBehaviour
     {
         if(Mathf.Floor(time) < maxTime && Room.type != null)
         {
-            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -244,7 +245,7 @@ public class Rematch : MonoBehaviour
     {
         if (Room.type != null)
         {
-            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
             {
 
                 if (task.IsFaulted)
@@ -345,10 +346,7 @@ public class Rematch : MonoBehaviour
 
     private void OnDisable()
     {
-        if (isRematch)
-        {
-            reference.Child(Room.type).Child(Room.number).Child("rematch").Child("startRematch").ValueChanged -= StartRematch;
-        }
+        reference.Child(Room.type).Child(Room.number).Child("rematch").Child("startRematch").ValueChanged -= StartRematch;
         reference.Child(Room.type).Child(Room.number).Child("rematch").Child("players").ChildAdded -= AddRematch;
         reference.Child(Room.type).Child(Room.number).Child("rematch").Child("players").ChildRemoved -= RemoveRematch;
         reference.Child(Room.type).Child(Room.number).Child("rematch").Child("time").ValueChanged -= SyncRematchTimer;

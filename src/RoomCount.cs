@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Firebase;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 
 public class RoomCount : MonoBehaviour
 {
@@ -17,14 +18,14 @@ public class RoomCount : MonoBehaviour
     {
         instance = this;
         FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, "https://game-database.example/");
-        reference = FirebaseDatabase.DefaultInstance.RootReference;
-        reference.Child(Room.type).ChildAdded += UpdateCount;
-        reference.Child(Room.type).ChildRemoved += UpdateCount;
+        reference = FirebaseDatabase.DefaultInstance.RootReference.Child(Room.type);
+        reference.ChildAdded += UpdateCount;
+        reference.ChildRemoved += UpdateCount;
     }
 
     void UpdateCount(object obj, ChildChangedEventArgs e)
     {
-        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
         {
 
             if (task.IsFaulted)
@@ -43,7 +44,7 @@ public class RoomCount : MonoBehaviour
 
     private void OnDisable()
     {
-        reference.Child(Room.type).ChildAdded -= UpdateCount;
-        reference.Child(Room.type).ChildRemoved -= UpdateCount;
+        reference.ChildAdded -= UpdateCount;
+        reference.ChildRemoved -= UpdateCount;
     }
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Firebase.Database;
+using Firebase.Extensions;
 
 public class RoomList : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public class RoomList : MonoBehaviour
             Sound.instance.click.Play();
             FirebaseDatabase.DefaultInstance
                 .GetReference(typeRoom)
-                .GetValueAsync().ContinueWith(task =>
+                .GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task.IsFaulted)
                     {

@@ -3,6 +3,7 @@ using UnityEngine;
 using Firebase;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 
 public class SettingData : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public class SettingData : MonoBehaviour
         SetSeat(reference.Child(type).Child(number).Child("players").Child(Room.player), User.username, User.nickname, User.duit);
         FirebaseDatabase.DefaultInstance
             .GetReference(type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -46,7 +47,7 @@ public class SettingData : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
             .GetReference(Room.type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -68,7 +69,7 @@ public class SettingData : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
             .GetReference(Room.type)
-            .GetValueAsync().ContinueWith(task =>
+            .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Firebase.Unity.Editor;
 using UnityEngine.Networking;
 using tangkas;
+using Firebase.Extensions;
 
 public class Sync : MonoBehaviour
 {
@@ -98,7 +99,7 @@ public class Sync : MonoBehaviour
 
         if (Room.type != null)
         {
-            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -170,7 +171,7 @@ public class Sync : MonoBehaviour
         {
             if (e.Snapshot.Value != null && Room.type != null)
             {
-                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     DataSnapshot snapshot = task.Result;
                     if (snapshot.Child(Room.number).Child("players").Child(syncPlayer).Value != null)
@@ -203,7 +204,7 @@ public class Sync : MonoBehaviour
         {
             if (Room.type != null)
             {
-                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task.IsFaulted)
                     {
@@ -214,6 +215,12 @@ public class Sync : MonoBehaviour
                         DataSnapshot snapshot = task.Result;
 
                         int takeData = int.Parse(snapshot.Child(Room.number).Child("cangkul").ChildrenCount.ToString()) - 1;
+                        if (takeData < 0)
+                        {
+                            spriteRender.sprite = null;
+                            hl.SetActive(false);
+                            return;
+                        }
                         int lambang = int.Parse(snapshot.Child(Room.number).Child("cangkul").Child(takeData.ToString()).Child("lambang").Value.ToString());
                         int angka = int.Parse(snapshot.Child(Room.number).Child("cangkul").Child(takeData.ToString()).Child("angka").Value.ToString());
                         int currentType = int.Parse(snapshot.Child(Room.number).Child("currentType").Value.ToString());
@@ -260,7 +267,7 @@ public class Sync : MonoBehaviour
         {
             if (Room.type != null)
             {
-                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+                FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task.IsFaulted)
                     {
@@ -286,7 +293,7 @@ public class Sync : MonoBehaviour
     {
         if (e.Snapshot.Value != null && Room.type != null)
         {
-            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task =>
+            FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {

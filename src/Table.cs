@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 
 public class Table : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class Table : MonoBehaviour
     public void UpdateRoom(object sender, ChildChangedEventArgs e)
     {
 
-        FirebaseDatabase.DefaultInstance.GetReference(fbasePlayer.typeRoom).GetValueAsync().ContinueWith(task =>
+        FirebaseDatabase.DefaultInstance.GetReference(fbasePlayer.typeRoom).GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {

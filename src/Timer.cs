@@ -4,6 +4,7 @@ using Firebase.Database;
 using Firebase;
 using Firebase.Unity.Editor;
 using System;
+using Firebase.Extensions;
 
 public class Timer : MonoBehaviour
 {
@@ -40,7 +41,7 @@ public class Timer : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
       .GetReference(Room.type)
-      .GetValueAsync().ContinueWith(task =>
+      .GetValueAsync().ContinueWithOnMainThread(task =>
       {
           if (task.IsFaulted)
           {
@@ -114,7 +115,7 @@ public class Timer : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {
@@ -170,7 +171,7 @@ public class Timer : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {
@@ -209,7 +210,7 @@ public class Timer : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {

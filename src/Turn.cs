@@ -3,6 +3,7 @@ using UnityEngine;
 using Firebase.Database;
 using Firebase;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 
 public class Turn : MonoBehaviour
 {
@@ -48,7 +49,7 @@ public class Turn : MonoBehaviour
                 {
                     FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {
@@ -71,7 +72,7 @@ public class Turn : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {
@@ -141,7 +142,7 @@ public class Turn : MonoBehaviour
     {
         FirebaseDatabase.DefaultInstance
           .GetReference(Room.type)
-          .GetValueAsync().ContinueWith(task =>
+          .GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {

@@ -252,7 +252,7 @@ public class UiMgrLobby : MonoBehaviour
     {
         if (inputChangeNickname.text != "BOT" && inputChangeNickname.text != "BOT1" && inputChangeNickname.text != "BOT2" && inputChangeNickname.text != "BOT3")
         {
-            string url = "http://studio.example/php/ChangeNickname.php";
+            string url = "https://studio.example/php/ChangeNickname.php";
             WWWForm form = new WWWForm();
             form.AddField("usernamePost", User.username.ToString());
             form.AddField("nicknamePost", inputChangeNickname.text.ToString());
@@ -289,7 +289,7 @@ public class UiMgrLobby : MonoBehaviour
 
     public void ButtonCloseNicknameTaken()
     {
-        if (panelNickanameTaken.transform.GetChild(0).GetComponent<Text>().text == "Nickname already taken")
+        if (panelNickanameTaken.transform.GetChild(0).GetComponent<Text>().text != "Change Nickname Success")
         {
             panelNickanameTaken.SetActive(false);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
 using Firebase;
+using Firebase.Extensions;
 
 public class UiPanel : MonoBehaviour
 {
@@ -115,7 +116,7 @@ public class UiPanel : MonoBehaviour
     public void OnClickQuitFromGame()
     {
         Sound.instance.click.Play();
-        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWith(task => {
+        FirebaseDatabase.DefaultInstance.GetReference(Room.type).GetValueAsync().ContinueWithOnMainThread(task => {
             if (task.IsFaulted)
             {
                 print("EROR");

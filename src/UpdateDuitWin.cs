@@ -20,7 +20,7 @@ public class UpdateDuitWin : MonoBehaviour
     {
         if (username != "BOT")
         {
-            string url = "http://game-server.example/php/Login.php";
+            string url = "https://game-server.example/php/Login.php";
 
             WWWForm form = new WWWForm();
             form.AddField("usernamePost", username);
@@ -34,6 +34,7 @@ public class UpdateDuitWin : MonoBehaviour
                 if (getData.text.Trim() != "password incorrect" && getData.text.Trim() != "username not found")
                 {
                     string[] userData = getData.text.Trim().Split(new char[] { ';' });
+                    if (userData.Length < 7) yield break;
                     User.duit = userData[3];
                     User.menang = userData[4];
                     User.kalah = userData[5];
@@ -73,6 +74,7 @@ public class UpdateDuitWin : MonoBehaviour
             WWW getData = new WWW(url, form);
             yield return getData;
 
+            if (getData.error != null) yield break;
             string duit = getData.text;
             if (player == Room.player)
             {
@@ -98,6 +100,7 @@ public class UpdateDuitWin : MonoBehaviour
             WWW getData = new WWW(url, form);
             yield return getData;
             string[] userData = getData.text.Trim().Split(new char[] { ';' });
+            if (userData.Length < 3) yield break;
             User.menang = userData[1];
             User.kalah = userData[2];
         }
@@ -114,6 +117,7 @@ public class UpdateDuitWin : MonoBehaviour
 
             WWW getData = new WWW(url, form);
             yield return getData;
+            if (getData.error != null) yield break;
             User.gems = getData.text;
         }
     }
@@ -132,6 +136,7 @@ public class UpdateDuitWin : MonoBehaviour
             WWW getData = new WWW(url, form);
             yield return getData;
             string[] userData = getData.text.Trim().Split(new char[] { ';' });
+            if (userData.Length < 3) yield break;
             string d = userData[1];
             string g = userData[2];
             User.duit = d;

@@ -74,16 +74,18 @@ public class LobbyTests
         Assert.Equal("player0", Room.player);
     }
 
-    // Job 10: a row joins its room at the next seat; a full room is not joined.
+    // Job 10: a row joins its room at the next seat; a full room is not joined; taking the last seat
+    // deals and opens the game.
     [Fact]
     public void JoinRoom()
     {
         using var c = new Client();
         c.LogIn("alice");
         OtherRoom(c, "1", 2, "bob", "carol");
-        OtherRoom(c, "2", 2, "bob");
+        OtherRoom(c, "2", 3, "bob");
+        OtherRoom(c, "3", 2, "dave");
         c.Do("click OnClickRoomSmall");
-        c.UntilShown("Room 2");
+        c.UntilShown("Room 3");
         c.Do("click Room 1");
         c.Frames(10);
         Assert.False(Client.Shown("panelWaiting"));
@@ -93,6 +95,10 @@ public class LobbyTests
         Assert.Equal("alice", c.Db("small/2/players/player1/username"));
         Assert.Equal("player1", Room.player);
         Assert.False(Client.Shown("OnClickStartGame"));
+        c.Do("click OnClickQuit", "click Room 3");
+        c.Until(() => Engine.ActiveScene == "inroom");
+        Assert.Equal("true", c.Db("small/3/statusbermain"));
+        Assert.Equal("alice", c.Db("small/3/players/player1/username"));
     }
 
     // Job 11: bots fill the seats after 15 s, the play button deals and loads inroom; the last one out

@@ -20,6 +20,11 @@ public class LoginTests
         c.Do("click OnClickPanelRegister", "type registerUsername alice", "type registerPassword pw", "type registerConfPassword pw", "click OnClickRegister");
         c.Until(() => Client.Shown("panelMessage"));
         Assert.Equal("username already taken", Client.Find<UnityEngine.UI.Text>("message").text);
+        System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1/");
+        c.Do("click OnClickClose", "type registerUsername carol", "click OnClickRegister");
+        c.Until(() => Client.Shown("panelMessage"));
+        Assert.True(Client.Shown("panelRegister"));
+        Assert.NotEqual("", Client.Find<UnityEngine.UI.Text>("message").text);
     }
 
     // Job 2: log in; wrong password and unknown user show the server's message.
@@ -37,6 +42,23 @@ public class LoginTests
         c.Until(() => Engine.ActiveScene == "lobby");
         Assert.Equal("alice", User.username);
         Assert.Equal("1000", User.duit);
+    }
+
+    // Job 2: with the server out of reach, login says why and stays on the login scene.
+    [Fact]
+    public void LogInWithServerDownSaysSo()
+    {
+        using var c = new Client();
+        System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1/");
+        c.Do("type username alice", "type password pw", "click OnClickLogin");
+        c.Until(() => Client.Shown("panelMessage"));
+        Assert.NotEqual("", Client.Find<UnityEngine.UI.Text>("message").text);
+        Assert.Equal("login", Engine.ActiveScene);
+        System.Environment.SetEnvironmentVariable("FB_USER_ID", "10001");
+        c.Do("click OnClickClose", "click FBlogin");
+        c.Until(() => Client.Shown("panelMessage"));
+        Assert.False(Client.Shown("loading"));
+        Assert.Equal("login", Engine.ActiveScene);
     }
 }
 

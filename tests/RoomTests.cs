@@ -148,6 +148,9 @@ public class TurnTests
         Assert.Equal(2L, c.Db("small/1/players/player0/hand/2/lambang"));
         Assert.Equal(-1L, c.Db("small/1/players/player1/placeCard/lambang"));
         c.Until(() => "player1".Equals(c.Db("small/1/currentPlayer")) && "6".Equals(c.Db("small/1/currentType")?.ToString()));
+        c.Server.Set("small/1/cangkul", null);
+        c.Frames(5);
+        Assert.DoesNotContain(c.Log, l => l.Contains("at Sync."));
     }
 
     // Job 24: the turn clock shows on the seat; when it runs out the move is made (AutoBuang); a bot
@@ -200,6 +203,21 @@ public class TurnTests
         Assert.Equal("false", c.Db("small/1/players/player0/win"));
         Assert.Equal("true", c.Db("small/1/players/player1/win"));
         Assert.Equal("ok;alice;alice;900;0;1;5", c.Form("Login.php", "usernamePost", "alice", "passwordPost", "pw"));
+    }
+
+    // Job 25: a money update that can't reach the server leaves the seat's duit as it was.
+    [Fact]
+    public void MoneyKeptWhenServerDown()
+    {
+        using var c = InRoom.Game("bob");
+        InRoom.Hand(c, "player0", 2, 3);
+        InRoom.Turn0(c, 6, 0);
+        System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1/");
+        c.Do("tap Hand Card 0");
+        c.Until(() => Client.Shown("panelMenang"));
+        c.Frames(10);
+        Assert.Equal("1000", c.Db("small/1/players/player0/duit"));
+        Assert.Equal("1000", User.duit);
     }
 
     // Job 26: pausing marks the seat away and hands the count on; an away seat is played for once,
@@ -271,6 +289,10 @@ public class AfterGameTests
         c.Do("click OnClickKeluar");
         c.Until(() => Engine.ActiveScene == "lobby");
         Assert.Equal(1L, c.Db("small/1/rematch/refuse"));
+        c.Do("click OnClickRoomSmall");
+        c.Server.Set("small/1/rematch/startRematch", "true");
+        c.Frames(5);
+        Assert.True(Client.Shown("PanelRoomList"));
     }
 
     // Job 28: another human's seat offers add friend unless already friends; cancel, then add.

@@ -28,6 +28,18 @@ namespace Firebase.Unity.Editor
     }
 }
 
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        // Runs the continuation on the main loop, between the steps of a frame.
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, Engine.Scheduler);
+        }
+    }
+}
+
 namespace Firebase.Database
 {
     public sealed class FirebaseDatabase

@@ -118,13 +118,13 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, int layerMask)
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var hits = new List<RaycastHit2D>();
             foreach (GameObject go in Engine.AllActive())
             {
                 Collider2D col = go.GetComponent<Collider2D>();
-                if (col == null || !col.enabled || !go.activeInHierarchy) continue;
+                if (col == null || !col.enabled || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
                 Vector3 p = go.transform.position;
                 if (Math.Abs(origin.x - p.x) <= col.size.x / 2 && Math.Abs(origin.y - p.y) <= col.size.y / 2)
                 {
