@@ -229,7 +229,7 @@ public static class Scenes
         ui.inputChangeNickname = Field("inputChangeNickname", p);
         Btn("ButtonNewNickname", p, ui.ButtonNewNickname);
         Btn("ButtonCancelNickname", p, ui.ButtonCancelNickname);
-        ui.panelNickanameTaken = Obj("panelNickanameTaken", c, false);
+        ui.panelNickanameTaken = Obj("panelNickanameTaken", p, false);
         Label("nicknameMessage", ui.panelNickanameTaken.transform);
         Btn("ButtonCloseNicknameTaken", ui.panelNickanameTaken.transform, ui.ButtonCloseNicknameTaken);
 
