@@ -126,8 +126,7 @@ public class FBholder : MonoBehaviour
         if (userData.Length < 6)
         {
             login.loading.SetActive(false);
-            login.panelMessage.SetActive(true);
-            login.message.text = getData.error ?? getData.text.Trim();
+            login.ShowMessage(getData.error ?? getData.text.Trim());
             yield break;
         }
 

@@ -156,7 +156,7 @@ public class Login : MonoBehaviour
         }
     }
 
-    void ShowMessage(string msg)
+    public void ShowMessage(string msg)
     {
         panelMessage.SetActive(true);
         message.text = msg;
