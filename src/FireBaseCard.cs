@@ -2,7 +2,6 @@ using Firebase.Database;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Firebase.Database;
 using Firebase;
 using Firebase.Unity.Editor;
 using tangkas;

@@ -138,7 +138,7 @@ public class UiMgrLobby : MonoBehaviour
     public void OnClickCreateRoom()
     {
         Sound.instance.click.Play();
-        int jumlahPlayer = int.Parse(jumlahText.text.ToString());
+        int jumlahPlayer = int.Parse(jumlahText.text);
         FBSscript.OnClickCreate(roomType, jumlahPlayer);
         panelJumlahPemain.SetActive(false);
     }
@@ -157,12 +157,12 @@ public class UiMgrLobby : MonoBehaviour
     public void OnClickPlus()
     {
         Sound.instance.click.Play();
-        jumlahText.text = (int.Parse(jumlahText.text.ToString()) + 1).ToString();
-        if (int.Parse(jumlahText.text.ToString()) > 2)
+        jumlahText.text = (int.Parse(jumlahText.text) + 1).ToString();
+        if (int.Parse(jumlahText.text) > 2)
         {
             min.gameObject.SetActive(true);
         }
-        if (int.Parse(jumlahText.text.ToString()) == 4)
+        if (int.Parse(jumlahText.text) == 4)
         {
             plus.gameObject.SetActive(false);
         }
@@ -170,12 +170,12 @@ public class UiMgrLobby : MonoBehaviour
     public void OnClickMin()
     {
         Sound.instance.click.Play();
-        jumlahText.text = (int.Parse(jumlahText.text.ToString()) - 1).ToString();
-        if (int.Parse(jumlahText.text.ToString()) == 2)
+        jumlahText.text = (int.Parse(jumlahText.text) - 1).ToString();
+        if (int.Parse(jumlahText.text) == 2)
         {
             min.gameObject.SetActive(false);
         }
-        if (int.Parse(jumlahText.text.ToString()) < 4)
+        if (int.Parse(jumlahText.text) < 4)
         {
 
             plus.gameObject.SetActive(true);
@@ -254,8 +254,8 @@ public class UiMgrLobby : MonoBehaviour
         {
             string url = "https://studio.example/php/ChangeNickname.php";
             WWWForm form = new WWWForm();
-            form.AddField("usernamePost", User.username.ToString());
-            form.AddField("nicknamePost", inputChangeNickname.text.ToString());
+            form.AddField("usernamePost", User.username);
+            form.AddField("nicknamePost", inputChangeNickname.text);
             WWW getData = new WWW(url, form);
             yield return getData;
             panelNickanameTaken.SetActive(true);
