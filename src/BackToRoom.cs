@@ -39,11 +39,9 @@ public class BackToRoom : MonoBehaviour
 
                 foreach (KeyValuePair<string, object> pair in datas)
                 {
-                    IEnumerable<DataSnapshot> card = snapshot.Child(pair.Key).Children;
-                    foreach (DataSnapshot num in card)
+                    foreach (DataSnapshot num in snapshot.Child(pair.Key).Children)
                     {
-                        IEnumerable<DataSnapshot> cek = snapshot.Child(pair.Key).Child(num.Key).Child("players").Children;
-                        foreach (DataSnapshot data in cek)
+                        foreach (DataSnapshot data in snapshot.Child(pair.Key).Child(num.Key).Child("players").Children)
                         {
                             string userNamePlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("username").Value.ToString();
                             string winPlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("win").Value.ToString();

@@ -306,7 +306,6 @@ public class FireBaseCard : MonoBehaviour
                     type = -1;
                     Turn.instance.gaDapet = false;
                     //mengecek apakah ada pemain lain yang membuang
-                    bool adaYangBuang = true;
                     // A placeCard lambang above -1 marks a placed card. Each one found is cleared
                     // and appended to this player's hand at handIndex.
                     for (int i = 0; i < fbaseData.jumlahPlayer; i++)

@@ -220,8 +220,6 @@ public class Rematch : MonoBehaviour
 
         if (e.Snapshot.Value != null)
         {
-            float mapping = (-1) * (((float.Parse(e.Snapshot.Value.ToString())) / maxTime) * 360);
-
             uiPanel.stopwatchRematch.time = int.Parse(e.Snapshot.Value.ToString());
             uiPanel.stopwatchRematch.maxTime = maxTime;
             if (float.Parse(e.Snapshot.Value.ToString()) == maxTime)

@@ -51,11 +51,10 @@ public class Table : MonoBehaviour
                 }
 
                 fbasePlayer.jumlahroom = int.Parse(snapshot.ChildrenCount.ToString());
-                IEnumerable<DataSnapshot> test = snapshot.Children;
                 float heigth = 32f;
                 float allHeigth = 0;
 
-                foreach (DataSnapshot room in test)
+                foreach (DataSnapshot room in snapshot.Children)
                 {
                     if (snapshot.Child(room.Key).Child("statusbermain").Value != null)
                     {

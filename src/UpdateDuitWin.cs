@@ -137,10 +137,8 @@ public class UpdateDuitWin : MonoBehaviour
             yield return getData;
             string[] userData = getData.text.Trim().Split(new char[] { ';' });
             if (userData.Length < 3) yield break;
-            string d = userData[1];
-            string g = userData[2];
-            User.duit = d;
-            User.gems = g;
+            User.duit = userData[1];
+            User.gems = userData[2];
         }
     }
 
