@@ -20,10 +20,10 @@ public class BackToRoom : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        ToRooom();
+        ToRoom();
     }
 
-    void ToRooom()
+    void ToRoom()
     {
         FirebaseDatabase.DefaultInstance.RootReference.GetValueAsync().ContinueWithOnMainThread(task =>
         {
@@ -39,21 +39,21 @@ public class BackToRoom : MonoBehaviour
 
                 foreach (KeyValuePair<string, object> pair in datas)
                 {
-                    foreach (DataSnapshot num in snapshot.Child(pair.Key).Children)
+                    foreach (DataSnapshot room in snapshot.Child(pair.Key).Children)
                     {
-                        foreach (DataSnapshot data in snapshot.Child(pair.Key).Child(num.Key).Child("players").Children)
+                        foreach (DataSnapshot seat in snapshot.Child(pair.Key).Child(room.Key).Child("players").Children)
                         {
-                            string userNamePlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("username").Value.ToString();
-                            string winPlayers = snapshot.Child(pair.Key).Child(num.Key).Child("players").Child(data.Key).Child("win").Value.ToString();
-							string bermainnya = snapshot.Child(pair.Key).Child(num.Key).Child("statusbermain").Value.ToString();
+                            string userNamePlayers = snapshot.Child(pair.Key).Child(room.Key).Child("players").Child(seat.Key).Child("username").Value.ToString();
+                            string winPlayers = snapshot.Child(pair.Key).Child(room.Key).Child("players").Child(seat.Key).Child("win").Value.ToString();
+							string bermainnya = snapshot.Child(pair.Key).Child(room.Key).Child("statusbermain").Value.ToString();
 							if (userNamePlayers != null && winPlayers != null && bermainnya != null)
                             {
                                 if (userNamePlayers == User.username && winPlayers == "null" && bermainnya == "true")
                                 {
                                     //menerukan room yang sedang dimainkan 
                                     Room.type = pair.Key;
-                                    Room.number = num.Key;
-                                    Room.player = data.Key;
+                                    Room.number = room.Key;
+                                    Room.player = seat.Key;
                                     Room.balik = true;
 
                                     SceneManager.LoadScene("inroom");

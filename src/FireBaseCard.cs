@@ -246,9 +246,9 @@ public class FireBaseCard : MonoBehaviour
              else if (task.IsCompleted)
              {
 
-                 // With no drawn cards, type and numbaa stay at -1 and FbaseBuang is called with
+                 // With no drawn cards, type and numb stay at -1 and FbaseBuang is called with
                  // that empty marker.
-                 int type = -1, numbaa = -1;
+                 int type = -1, numb = -1;
                  int handIndex = 0;
                  DataSnapshot snapshot = task.Result;
                  int j = 1;
@@ -259,7 +259,7 @@ public class FireBaseCard : MonoBehaviour
                      // the loop below puts every card except the last into the hand.
                      type = int.Parse(snapshot.Child(Room.number).Child("cangkul")
                       .Child(cangkulNumb.ToString()).Child("lambang").Value.ToString());
-                     numbaa = int.Parse(snapshot.Child(Room.number).Child("cangkul")
+                     numb = int.Parse(snapshot.Child(Room.number).Child("cangkul")
                      .Child(cangkulNumb.ToString()).Child("angka").Value.ToString());
                      handIndex = fbaseData.handCount;
                      for (int i = (handIndex); i < (handIndex + cangkulNumb); i++)
@@ -302,7 +302,7 @@ public class FireBaseCard : MonoBehaviour
                 {
                     // When nothing matched, the last drawn card is also kept and the player
                     // collects every card on the table; in this case nothing is discarded.
-                    numbaa = -1;
+                    numb = -1;
                     type = -1;
                     Turn.instance.gaDapet = false;
                     //mengecek apakah ada pemain lain yang membuang
@@ -340,7 +340,7 @@ public class FireBaseCard : MonoBehaviour
                 // cangkulNumb is reset before discarding so the next draw starts again at cangkul
                 // slot 1.
                 cangkulNumb = 0;
-                fbaseData.FbaseBuang(type, numbaa, fbaseData.currPlayer);
+                fbaseData.FbaseBuang(type, numb, fbaseData.currPlayer);
             }
          });
     }
@@ -375,7 +375,7 @@ public class FireBaseCard : MonoBehaviour
     public void CardAble(DataSnapshot snapshot, string player, int type, int maxNumb)
     {
 
-        string check1 = "true";
+        string onCangkul = "true";
 
         for (int i = 0; i < 54; i++)
         {
@@ -391,7 +391,7 @@ public class FireBaseCard : MonoBehaviour
                 {
                     reference.Child(Room.type).Child(Room.number).Child("players")
                                 .Child(player).Child("hand").Child(i.ToString()).Child("able").SetValueAsync("true");
-                    check1 = "false";
+                    onCangkul = "false";
                     continue;
                 }
             }
@@ -401,7 +401,7 @@ public class FireBaseCard : MonoBehaviour
                 {
                     reference.Child(Room.type).Child(Room.number).Child("players")
                               .Child(player).Child("hand").Child(i.ToString()).Child("able").SetValueAsync("true");
-                    check1 = "false";
+                    onCangkul = "false";
                     continue;
                 }
             }
@@ -412,7 +412,7 @@ public class FireBaseCard : MonoBehaviour
         }
         // onCangkul ends as "true" only when no slot was playable, which tells the Deck listeners
         // to show the draw highlight.
-        reference.Child(Room.type).Child(Room.number).Child("onCangkul").SetValueAsync(check1);
+        reference.Child(Room.type).Child(Room.number).Child("onCangkul").SetValueAsync(onCangkul);
     }
 
     private void OnDisable()

@@ -51,10 +51,10 @@ public class FireBasePlayer : MonoBehaviour
     public void OnClickCreate(string roomtype, int jumlah)
     {
         print("jumlah room saat ini "+jumlahroom);
-        createroomss(jumlah,roomtype);
+        CreateRoom(jumlah,roomtype);
     }
     
-    void createroomss(int jumlahPemain,string roomtype)
+    void CreateRoom(int jumlahPemain,string roomtype)
     {
         enterRoom.panelLoading.SetActive(true);
         FirebaseDatabase.DefaultInstance

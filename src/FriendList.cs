@@ -34,10 +34,10 @@ public class FriendList : MonoBehaviour
         string[] friend = getData.text.Trim().Split(';');
         int posY = -12;
         int j = 0;
-        int x = friendContent.transform.childCount;
-        if(x>0)
+        int childCount = friendContent.transform.childCount;
+        if(childCount>0)
         {
-            for (int i = x - 1; i >= 0; i--)
+            for (int i = childCount - 1; i >= 0; i--)
             {
                 Destroy(friendContent.transform.GetChild(i).gameObject);
             }

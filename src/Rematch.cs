@@ -184,19 +184,19 @@ public class Rematch : MonoBehaviour
                     DataSnapshot snapshot = task.Result;
                     if (snapshot.Value != null)
                     {
-                        int x = -1;
+                        int deleted = -1;
 
                         for (int i = 0; i < 4; i++)
                         {
                             if (snapshot.Child(Room.number).Child("rematch").Child("players").Child("player" + i).Value == null)
                             {
-                                x = i;
+                                deleted = i;
                                 break;
                             }
                         }
-                        if (x > 0)
+                        if (deleted > 0)
                         {
-                            if (rematchIndex > x)
+                            if (rematchIndex > deleted)
                             {
                                 rematchIndex = rematchIndex - 1;
                                 Room.rematch = "player" + rematchIndex;

@@ -51,20 +51,20 @@ public class Table : MonoBehaviour
                 }
 
                 fbasePlayer.jumlahroom = int.Parse(snapshot.ChildrenCount.ToString());
-                float heigth = 32f;
-                float allHeigth = 0;
+                float height = 32f;
+                float allHeight = 0;
 
                 foreach (DataSnapshot room in snapshot.Children)
                 {
                     if (snapshot.Child(room.Key).Child("statusbermain").Value != null)
                     {
-                        heigth = heigth - 32f;
-                        allHeigth = allHeigth + 32f;
+                        height = height - 32f;
+                        allHeight = allHeight + 32f;
                         fbasePlayer.uimgrScript.PrefabsRoomList.GetComponent<RoomList>().uimgrScript = fbasePlayer.uimgrScript;
                         fbasePlayer.uimgrScript.PrefabsRoomList.GetComponent<RoomList>().typeRoom = fbasePlayer.typeRoom;
                         fbasePlayer.uimgrScript.PrefabsRoomList.GetComponent<RoomList>().roomNumber = room.Key;
-                        fbasePlayer.uimgrScript.PrefabsRoomList.GetComponent<RectTransform>().position = new Vector2(0, heigth);
-                        fbasePlayer.uimgrScript.ParrentRoomList.GetComponent<RectTransform>().sizeDelta = new Vector2(0, allHeigth);
+                        fbasePlayer.uimgrScript.PrefabsRoomList.GetComponent<RectTransform>().position = new Vector2(0, height);
+                        fbasePlayer.uimgrScript.ParrentRoomList.GetComponent<RectTransform>().sizeDelta = new Vector2(0, allHeight);
                         Instantiate(fbasePlayer.uimgrScript.PrefabsRoomList, fbasePlayer.uimgrScript.ParrentRoomList);
                     }
                     else

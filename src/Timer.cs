@@ -52,8 +52,8 @@ public class Timer : MonoBehaviour
           {
 
               DataSnapshot snapshot = task.Result;
-              int a = int.Parse(snapshot.Child(Room.number).Child("players").ChildrenCount.ToString());
-              for (int i = 0; i < a; i++)
+              int playerCount = int.Parse(snapshot.Child(Room.number).Child("players").ChildrenCount.ToString());
+              for (int i = 0; i < playerCount; i++)
               {
                   if ((snapshot.Child(Room.number).Child("players").Child("player" + i).Value) != null)
                   {
@@ -285,84 +285,84 @@ public class Timer : MonoBehaviour
 
     int TimeText()
     {
-        int num = 0;
+        int index = 0;
         if (fbaseData.currPlayer == "player0")
         {
             if (Room.player == "player0")
             {
-                num = 0;
+                index = 0;
             }
             else if (Room.player == "player1")
             {
-                num = 3;
+                index = 3;
             }
             else if (Room.player == "player2")
             {
-                num = 2;
+                index = 2;
             }
             else
             {
-                num = 1;
+                index = 1;
             }
         }
         else if (fbaseData.currPlayer == "player1")
         {
             if (Room.player == "player0")
             {
-                num = 1;
+                index = 1;
             }
             else if (Room.player == "player1")
             {
-                num = 0;
+                index = 0;
             }
             else if (Room.player == "player2")
             {
-                num = 3;
+                index = 3;
             }
             else
             {
-                num = 2;
+                index = 2;
             }
         }
         else if (fbaseData.currPlayer == "player2")
         {
             if (Room.player == "player0")
             {
-                num = 2;
+                index = 2;
             }
             else if (Room.player == "player1")
             {
-                num = 1;
+                index = 1;
             }
             else if (Room.player == "player2")
             {
-                num = 0;
+                index = 0;
             }
             else
             {
-                num = 3;
+                index = 3;
             }
         }
         else if (fbaseData.currPlayer == "player3")
         {
             if (Room.player == "player0")
             {
-                num = 3;
+                index = 3;
             }
             else if (Room.player == "player1")
             {
-                num = 2;
+                index = 2;
             }
             else if (Room.player == "player2")
             {
-                num = 1;
+                index = 1;
             }
             else
             {
-                num = 0;
+                index = 0;
             }
         }
-        return num;
+        return index;
     }
 
     void OnDisable()

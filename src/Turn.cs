@@ -104,27 +104,27 @@ public class Turn : MonoBehaviour
                       Dictionary<string, object> users = snapshot.Child(Room.number).Child("players").Value as Dictionary<string, object>;
                       bool getPlayer = false;
                       string curPlayer = null;
-                      int temp = fbaseData.playerIndex;
-                      int temp2 = temp - 1;
-                      if (temp == 0)
+                      int seat = fbaseData.playerIndex;
+                      int lastSeat = seat - 1;
+                      if (seat == 0)
                       {
-                          temp2 = fbaseData.jumlahPlayer - 1;
+                          lastSeat = fbaseData.jumlahPlayer - 1;
                       }
                       while (!getPlayer)
                       {
-                          temp++;
-                          if (temp == fbaseData.jumlahPlayer)
+                          seat++;
+                          if (seat == fbaseData.jumlahPlayer)
                           {
-                              temp = 0;
+                              seat = 0;
                           }
-                          if (snapshot.Child(Room.number).Child("players").Child("player" + temp).Child("win").Value.ToString() == "null")
+                          if (snapshot.Child(Room.number).Child("players").Child("player" + seat).Child("win").Value.ToString() == "null")
                           {
-                              curPlayer = "player" + temp;
+                              curPlayer = "player" + seat;
                               getPlayer = true;
                           }
-                          if (temp == temp2)
+                          if (seat == lastSeat)
                           {
-                              curPlayer = "player" + temp;
+                              curPlayer = "player" + seat;
                               getPlayer = true;
                           }
                       }
